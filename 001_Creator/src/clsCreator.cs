@@ -53,8 +53,8 @@ namespace Creator
 
             bool jy = false;
 
-            // Polls in 3-second waits with no overall limit, so this loops until the printer
-            // delivers a job.
+            // Polls in 3-second waits until the printer delivers a job; the manager's timeout aborts
+            // the thread that runs this.
             while (jy == false)
             {
                 jy = Q.WaitForJob(3);

@@ -12,10 +12,10 @@ namespace Transform
         [Option("l", "log", HelpText = "記錄檔路徑")]
         public string logFile = "";
         /// <summary>
-        /// Default timeout is 20 seconds; handleOption enforces a floor of 15.
+        /// Default timeout is 15 seconds, which handleOption also enforces as the floor.
         /// </summary>
         [Option("t", "timeout", HelpText = "逾時(單位：秒，default：15秒)")]
-        public int timeout = 20;
+        public int timeout = 15;
         [Option("v", "verbose", HelpText = "轉置過程顯示於命令列視窗")]
         public bool verbose = false;
         [Option("f", "format", HelpText = "指定PDF格式,PDF/PDFA")]

@@ -107,6 +107,7 @@ namespace Transform
             else
             {
                 if (_opt.verbose) Util.log("無檔案");
+                finalize();
             }
 
         }
@@ -181,12 +182,12 @@ namespace Transform
                     break;
             }
             c.FormatWnum = WnumFormat;
-            // printFile is synchronous from this method's view; finalize then runs right after the
-            // first file, ending the run.
-            c.printFile();
-            c.test01();
+            // The file is printed and converted on thread t, which a timeout aborts;
+            // _pdfCreator_eReady then moves on to the next file or sets Done, and the timer's next
+            // tick finalizes.
+            t = new Thread(() => { c.printFile(); c.test01(); _pdfCreator_eReady(); });
+            t.Start();
             ///PDFConverter實際工作結束
-            finalize();      //轉置完成,收工
             try
             {
                 timer.Enabled = true;       //觸發計時器    
@@ -252,8 +253,6 @@ namespace Transform
                 {
                     Util.log("totalIdleTime【" + totalIdleTime.ToString() + "】");
                     if (_transformer.exeName() != "") Util.KillAllProcesses(_transformer.exeName());        //摧毀處理程序
-                    // t is never assigned in this class, so this call throws
-                    // NullReferenceException when a timeout is reached.
                     t.Abort();                                                                              //摧毀執行緒
                     Util.log("檔案【" + _allFiles[_currentFileIndex] + "】轉置失敗");      //此時檔案處理失敗記下
                     deleteTempFile();                                                           //刪除暫存檔
@@ -262,6 +261,7 @@ namespace Transform
                     if (_currentFileIndex < _allFiles.Length - 1)
                     {
                         _currentFileIndex++;
+                        init();
                         executeThread();
                     }
                     else
@@ -318,6 +318,7 @@ namespace Transform
             {
                 if (_opt.verbose) Util.log("準備下一個檔案");
                 _currentFileIndex++;
+                init();
                 executeThread();
             }
             else
