@@ -158,7 +158,7 @@ namespace CommandLine
                 else
                     target.SetValue(options, value);
             }
-            return maximumElements < 0 || values == null || values.Count <= maximumElements;
+            return maximumElements < 0 || values.Count <= maximumElements;
         }
     }
 }
