@@ -38,7 +38,7 @@ namespace xlsx2pdf.Tests
             Assert.Contains("未指定來源檔案", output);
             Assert.Contains(Usage, output);
 
-            Assert.Equal(0, Mono.Xlsx2pdf(out output, Path.Combine(Path.GetTempPath(), "no-such-file.xls")));
+            Assert.Equal(1, Mono.Xlsx2pdf(out output, Path.Combine(Path.GetTempPath(), "no-such-file.xls")));
             Assert.Contains("指定來源檔案或目錄不存在", output);
             Assert.Contains(Usage, output);
         }

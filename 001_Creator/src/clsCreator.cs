@@ -63,29 +63,33 @@ namespace Creator
 
             Console.WriteLine(Q.Count.ToString());
 
-            pdfforge.PDFCreator.UI.ComWrapper.PrintJob Qx = Q.NextJob;
-
-            // The profile is set first, then its OutputFormat setting is overridden.
-            Qx.SetProfileByGuid("PdfaGuid");
-            Qx.SetProfileSetting("OutputFormat", Formats[FormatWnum]);
-            
-            Console.WriteLine(TargetFile);
             try
             {
-                Qx.ConvertTo(TargetFile);
+                pdfforge.PDFCreator.UI.ComWrapper.PrintJob Qx = Q.NextJob;
+
+                // The profile is set first, then its OutputFormat setting is overridden.
+                Qx.SetProfileByGuid("PdfaGuid");
+                Qx.SetProfileSetting("OutputFormat", Formats[FormatWnum]);
+            
+                Console.WriteLine(TargetFile);
+                try
+                {
+                    Qx.ConvertTo(TargetFile);
 
 
-            }
-            catch (Exception aax)
-            {
+                }
+                catch (Exception aax)
+                {
                
-                Console.WriteLine(aax.ToString());
+                    Console.WriteLine(aax.ToString());
+                }
             }
-          
-
-            // The queue is released after one conversion, so this method can run only once per
-            // instance.
-            Q.ReleaseCom();
+            finally
+            {
+                // The queue is released after one conversion, even a failed one, so this method can
+                // run only once per instance.
+                Q.ReleaseCom();
+            }
 
 
             return x;

@@ -13,7 +13,7 @@ namespace Transform
 {
     /// <summary>
     /// Runs the conversion one file at a time, swaps the default printer to PDFCreator for the run
-    /// and restores it in finalize.
+    /// and restores it in finalize, or when an exception ends the process.
     /// </summary>
     public class TransformManager
     {
@@ -60,6 +60,7 @@ namespace Transform
 
             if (_opt.verbose) Util.log("將預設印表機由【" + _defaultPrinterName + "】改為【" + opt.pdfCreatorPrinterName + "】");
             Util.setDefaultPrinter(opt.pdfCreatorPrinterName);
+            AppDomain.CurrentDomain.UnhandledException += (sender, e) => Util.setDefaultPrinter(_defaultPrinterName);
 
             transformer.transformManager = this;
             _transformer = transformer;

@@ -68,7 +68,7 @@ namespace Transform
             // base name.
             filename = Filenamenoextendtion + fi.Extension.Replace(".", "");
             filename = filename + "%d.jpg";
-            PrecessJob(InputFile, false, filename, Arguments);
+            PrecessJob(InputFile, deletePDF, filename, Arguments);
             // Always returns an empty list; the images are on disk but their names are not
             // collected.
             return generatedFiles;
@@ -91,14 +91,15 @@ namespace Transform
             // Waits without a practical limit for Ghostscript to exit.
             pr.WaitForExit(int.MaxValue);
             pr.Close();
+            if (deletePDF) File.Delete(InputFile);
             return generatedFiles;
         }
         //取得檔名除副檔名
         public string getFileNameNoExtendtion(string fileName)
         {
-            // Throws when the name has no dot, because LastIndexOf returns -1.
+            // Only a dot in the file name itself starts the extension.
             int startindex = 0;
-            int LastIndex = fileName.LastIndexOf('.');
+            int LastIndex = fileName.Length - Path.GetExtension(fileName).Length;
             string sFilenamenoextendtion = fileName.Substring(startindex, LastIndex);
             return sFilenamenoextendtion;
         }

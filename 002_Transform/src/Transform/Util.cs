@@ -82,13 +82,13 @@ namespace Transform
         /// <param name="name"></param>
         public static void KillAllProcesses(string name)
         {
-            // Kill errors, such as access denied or an already exited process, abort the rest of
-            // the loop silently.
+            // A kill error, such as access denied or an already exited process, skips only that
+            // process.
             try
             {
                 Process[] ExcelProcesses = Process.GetProcessesByName(name);
                 foreach (Process p in ExcelProcesses)
-                    p.Kill();
+                    try { p.Kill(); } catch { };
             }
             catch { };
         }
@@ -117,7 +117,7 @@ namespace Transform
         }
         public static string CleanInput(string strIn)
         {
-            return Regex.Replace(strIn, @"[^\w\:.@-\\()-_ {}[]$#@!~%]", "");
+            return Regex.Replace(strIn, @"[^\w\:.@-\\()-_ {}\[\]$#@!~%]", "");
         }
         /// <summary>
         /// 處理指令列參數
@@ -178,7 +178,7 @@ namespace Transform
                 {
                     log("指定來源檔案或目錄不存在");
                     Console.Write(opt.GetUsage());
-                    Environment.Exit(0);
+                    Environment.Exit(1);
                 }
                 // Setting output after source lets the setter see isDirectory; for a directory, ""
                 // becomes the source folder.

@@ -72,9 +72,9 @@ namespace xlsx2pdf
                                                 p.StartInfo.FileName = unInstallPath;
                                                 p.StartInfo.UseShellExecute = false;
                                                 p.Start();
-                                                // Blocks until a key is read from the console before
-                                                // continuing to the new install.
-                                                System.Console.Read();
+                                                // Waits for the uninstaller to exit before continuing to
+                                                // the new install.
+                                                p.WaitForExit();
                                         }
                                         catch (Exception) { }
                                         installSoftware(softwareList[i]); //前一個版本，安裝新的版本
@@ -82,7 +82,7 @@ namespace xlsx2pdf
                                     // Re-reads the version so a freshly handled older version
                                     // leaves the flag false; in that case the install after the
                                     // loop runs a second time.
-                                    if (rkSoftware.GetValue("DisplayVersion").ToString() == "1.2.2") isSameVersionInstalled = true;
+                                    if (Convert.ToString(rkSoftware.GetValue("DisplayVersion")) == "1.2.2") isSameVersionInstalled = true;
                                     // Forces the for loop to end after the first matching entry.
                                     j = keys.Length;  //Exit for
                                 }
