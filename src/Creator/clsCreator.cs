@@ -7,7 +7,7 @@ namespace Creator
 {
     public class clsCreator
     {
-        pdfforge.PDFCreator.UI.ComWrapper.JobQueue Q;
+        pdfforge.PDFCreator.UI.ComWrapper.JobQueue queue;
 
         [DllImport("winspool.drv", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern bool SetDefaultPrinter(string Name);
@@ -16,9 +16,9 @@ namespace Creator
 
         public string SourceFile = string.Empty;
         public string TargetFile = string.Empty;
-        public int FormatWnum = 0;
+        public int FormatIndex = 0;
         /// <summary>
-        /// Index is FormatWnum; slots 7 and 8 are empty strings, so only 0-6 and 9 name an output
+        /// Index is FormatIndex; slots 7 and 8 are empty strings, so only 0-6 and 9 name an output
         /// format.
         /// </summary>
         private string[] Formats = { "Pdf", "Tif", "Jpeg",  "PdfA2B", "PdfX", "Png", "Txt", "", "", "PdfA1B" };
@@ -28,71 +28,70 @@ namespace Creator
         {
 
 
-            Q = CreateQueue();
-            Q.Initialize();
+            queue = CreateQueue();
+            queue.Initialize();
 
         }
 
         public void printFile()
         {
-           ProcessStartInfo yy = new ProcessStartInfo();
-            yy.FileName = SourceFile;
-            yy.Verb = "Print";
+           ProcessStartInfo startInfo = new ProcessStartInfo();
+            startInfo.FileName = SourceFile;
+            startInfo.Verb = "Print";
              
-             Process zz = Process.Start(yy);
+             Process process = Process.Start(startInfo);
             // Waits for the opening program to exit so the print job is spooled before the queue
             // is polled.
-            if (zz != null) zz.WaitForExit();
+            if (process != null) process.WaitForExit();
             
         }
 
-        public string test01()
+        public string convertNextJob()
         {
-            string x = "";
-            x =  Q.Count.ToString();
+            string count = queue.Count.ToString();
 
-            bool jy = false;
+            bool hasJob = false;
 
             // Polls in 3-second waits until the printer delivers a job; the manager's timeout aborts
             // the thread that runs this.
-            while (jy == false)
+            while (hasJob == false)
             {
-                jy = Q.WaitForJob(3);
-                Console.WriteLine(jy.ToString());
+                hasJob = queue.WaitForJob(3);
+                Console.WriteLine(hasJob.ToString());
             }
 
-            Console.WriteLine(Q.Count.ToString());
+            Console.WriteLine(queue.Count.ToString());
 
             try
             {
-                pdfforge.PDFCreator.UI.ComWrapper.PrintJob Qx = Q.NextJob;
+                pdfforge.PDFCreator.UI.ComWrapper.PrintJob job = queue.NextJob;
 
                 // The profile is set first, then its OutputFormat setting is overridden.
-                Qx.SetProfileByGuid("PdfaGuid");
-                Qx.SetProfileSetting("OutputFormat", Formats[FormatWnum]);
+                job.SetProfileByGuid("PdfaGuid");
+                job.SetProfileSetting("OutputFormat", Formats[FormatIndex]);
             
                 Console.WriteLine(TargetFile);
                 try
                 {
-                    Qx.ConvertTo(TargetFile);
+                    job.ConvertTo(TargetFile);
 
 
                 }
-                catch (Exception aax)
+                catch (Exception ex)
                 {
                
-                    Console.WriteLine(aax.ToString());
+                    Console.WriteLine(ex.ToString());
                 }
             }
             finally
             {
                 // The queue is released after one conversion, even a failed one, so this method can
                 // run only once per instance.
-                Q.ReleaseCom();
+                queue.ReleaseCom();
             }
 
 
-            return x;
+            return count;
         }
 
         private pdfforge.PDFCreator.UI.ComWrapper.JobQueue CreateQueue()

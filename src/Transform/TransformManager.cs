@@ -163,30 +163,30 @@ namespace Transform
             ///PDFConverter實際轉置工作
             c.SourceFile = _transformer.sourceFile;
             c.TargetFile = _transformer.outputFile;
-            int WnumFormat = 0;
+            int formatIndex = 0;
             switch (_opt.format.ToUpper())
             {
                 case "PDF":
-                    WnumFormat = 0;     //pdf
+                    formatIndex = 0;     //pdf
                     break;
                 case "PDFA":
-                    WnumFormat = 9;     //PDF/A
+                    formatIndex = 9;     //PDF/A
                     break;
                 case "JPG":
-                    WnumFormat = 2;     //JPEG
+                    formatIndex = 2;     //JPEG
                     break;
                 case "TIF":
-                    WnumFormat = 1;     //tif
+                    formatIndex = 1;     //tif
                     break;
                 default:
-                    WnumFormat = 0;     //pdf
+                    formatIndex = 0;     //pdf
                     break;
             }
-            c.FormatWnum = WnumFormat;
+            c.FormatIndex = formatIndex;
             // The file is printed and converted on thread t, which a timeout aborts;
             // _pdfCreator_eReady then moves on to the next file or sets Done, and the timer's next
             // tick finalizes.
-            t = new Thread(() => { c.printFile(); c.test01(); _pdfCreator_eReady(); });
+            t = new Thread(() => { c.printFile(); c.convertNextJob(); _pdfCreator_eReady(); });
             t.Start();
             ///PDFConverter實際工作結束
             try

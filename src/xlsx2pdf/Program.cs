@@ -59,30 +59,30 @@ namespace xlsx2pdf
 
             c.SourceFile = sourceFile;
             c.TargetFile = outputFile;
-            int WnumFormat = 0;
+            int formatIndex = 0;
             // Format codes passed to PDFCreator: PDF 0, TIF 1, JPG 2, PDFA 9; an unknown format
             // falls back to PDF.
             switch (option.ToUpper())
             {
                 case "PDF":
-                    WnumFormat = 0;     //pdf
+                    formatIndex = 0;     //pdf
                     break;
                 case "PDFA":
-                    WnumFormat = 9;     //PDF/A
+                    formatIndex = 9;     //PDF/A
                     break;
                 case "JPG":
-                    WnumFormat = 2;     //JPEG
+                    formatIndex = 2;     //JPEG
                     break;
                 case "TIF":
-                    WnumFormat = 1;     //tif
+                    formatIndex = 1;     //tif
                     break;
                 default:
-                    WnumFormat = 0;     //pdf
+                    formatIndex = 0;     //pdf
                     break;
             }
-            c.FormatWnum = WnumFormat;
+            c.FormatIndex = formatIndex;
             c.printFile();
-            c.test01();
+            c.convertNextJob();
             File.Copy(sourceFile, _tempSourceFile);
             Util.log("=============================================");
             Util.log("開始轉置：" + sourceFile + " => " + outputFile);
