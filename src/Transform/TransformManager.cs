@@ -20,7 +20,7 @@ namespace Transform
         private CommandLineOptions _opt;
         private Transformer _transformer;
         private System.Timers.Timer timer;      //每秒檢查狀態
-        private System.Threading.Thread t;
+        private System.Threading.Thread thread;
 
         /// <summary>
         /// 回傳轉置完成
@@ -36,7 +36,7 @@ namespace Transform
                 _finalized = value;
             }
         }
-        private Creator.clsCreator c = null;
+        private Creator.clsCreator creator = null;
         private string _defaultPrinterName = "";
         private string[] _allFiles = new string[0];
         private int _currentFileIndex = 0;
@@ -90,7 +90,7 @@ namespace Transform
         public void performTransform()
         {
 
-            // init must run before executeThread because it creates c and timer.
+            // init must run before executeThread because it creates creator and timer.
             init();
             // The file list is only built when empty, so a second call reuses the list from the
             // first.
@@ -161,8 +161,8 @@ namespace Transform
             _transformer._tempSourceFile = _tempSourceFile;
             //將暫存的檔案名稱傳給轉檔程式
             ///PDFConverter實際轉置工作
-            c.SourceFile = _transformer.sourceFile;
-            c.TargetFile = _transformer.outputFile;
+            creator.SourceFile = _transformer.sourceFile;
+            creator.TargetFile = _transformer.outputFile;
             int formatIndex = 0;
             switch (_opt.format.ToUpper())
             {
@@ -182,12 +182,12 @@ namespace Transform
                     formatIndex = 0;     //pdf
                     break;
             }
-            c.FormatIndex = formatIndex;
-            // The file is printed and converted on thread t, which a timeout aborts;
+            creator.FormatIndex = formatIndex;
+            // The file is printed and converted on its own thread, which a timeout aborts;
             // _pdfCreator_eReady then moves on to the next file or sets Done, and the timer's next
             // tick finalizes.
-            t = new Thread(() => { c.printFile(); c.convertNextJob(); _pdfCreator_eReady(); });
-            t.Start();
+            thread = new Thread(() => { creator.printFile(); creator.convertNextJob(); _pdfCreator_eReady(); });
+            thread.Start();
             ///PDFConverter實際工作結束
             try
             {
@@ -207,7 +207,7 @@ namespace Transform
             
             // A fresh PDFCreator wrapper and a 1-second auto-reset timer are created on each init;
             // an old timer is closed first so its handler stops firing.
-            c = new Creator.clsCreator();
+            creator = new Creator.clsCreator();
             Util.log("建立PDFCreator處理類別");
             if (timer != null)
             {
@@ -254,7 +254,7 @@ namespace Transform
                 {
                     Util.log("totalIdleTime【" + totalIdleTime.ToString() + "】");
                     if (_transformer.exeName() != "") Util.KillAllProcesses(_transformer.exeName());        //摧毀處理程序
-                    t.Abort();                                                                              //摧毀執行緒
+                    thread.Abort();                                                                         //摧毀執行緒
                     Util.log("檔案【" + _allFiles[_currentFileIndex] + "】轉置失敗");      //此時檔案處理失敗記下
                     deleteTempFile();                                                           //刪除暫存檔
                     // On a timeout, the run moves on to the next file or marks itself done, same

@@ -86,8 +86,8 @@ namespace Transform
             // process.
             try
             {
-                Process[] ExcelProcesses = Process.GetProcessesByName(name);
-                foreach (Process p in ExcelProcesses)
+                Process[] processes = Process.GetProcessesByName(name);
+                foreach (Process p in processes)
                     try { p.Kill(); } catch { };
             }
             catch { };

@@ -42,7 +42,7 @@ namespace xlsx2pdf
          /// <summary>
         /// 使用PDFCreator執行文件格式轉換(附檔名 ===> PDF)
         /// </summary>
-        private Creator.clsCreator c = null;
+        private Creator.clsCreator creator = null;
         /// <summary>
         /// XLSTransformer建構式
         /// </summary>
@@ -51,14 +51,14 @@ namespace xlsx2pdf
             
         }
         /// <summary>
-        /// Not called by TransformManager, which drives PDFCreator itself; the field c is never
-        /// assigned here, so calling this as it stands throws NullReferenceException.
+        /// Not called by TransformManager, which drives PDFCreator itself; the field creator is
+        /// never assigned here, so calling this as it stands throws NullReferenceException.
         /// </summary>
         public override void printToPDF()
         {
 
-            c.SourceFile = sourceFile;
-            c.TargetFile = outputFile;
+            creator.SourceFile = sourceFile;
+            creator.TargetFile = outputFile;
             int formatIndex = 0;
             // Format codes passed to PDFCreator: PDF 0, TIF 1, JPG 2, PDFA 9; an unknown format
             // falls back to PDF.
@@ -80,9 +80,9 @@ namespace xlsx2pdf
                     formatIndex = 0;     //pdf
                     break;
             }
-            c.FormatIndex = formatIndex;
-            c.printFile();
-            c.convertNextJob();
+            creator.FormatIndex = formatIndex;
+            creator.printFile();
+            creator.convertNextJob();
             File.Copy(sourceFile, _tempSourceFile);
             Util.log("=============================================");
             Util.log("開始轉置：" + sourceFile + " => " + outputFile);
